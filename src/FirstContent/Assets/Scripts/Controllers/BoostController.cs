@@ -57,7 +57,7 @@ public class BoostController : MonoBehaviour
         HelpObject obj;
         obj = new HelpObject();
         List<HelpObject> allHelpMoved = new List<HelpObject>();
-        bool isHave = GCController.HelpPoint(out obj, out allHelpMoved);
+        bool isHave = GCController.HelpPoint(ref obj, ref allHelpMoved);
         if (isHave)
         {
             if (allHelp)

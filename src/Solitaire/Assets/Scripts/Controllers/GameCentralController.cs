@@ -367,9 +367,9 @@ public class GameCentralController : MonoBehaviour
                         var checkApplyCard = checkApplyPlaceModel.GetCard();
                         checkApplyPlaceModel.AddCard(checkApplyCard);
 
-                        if (checkApplyCard.number < CardModel.ECardNumer.K)
+                        if (checkApplyCard.number < CardModel.ECardNumer.number_K)
                         {
-                            if (checkApplyCard.number + 1 == CardModel.ECardNumer.K)
+                            if (checkApplyCard.number + 1 == CardModel.ECardNumer.number_K)
                             {
                                 if (basePlaceController.isApply(checkApplyCard, i))
                                 {
@@ -377,7 +377,7 @@ public class GameCentralController : MonoBehaviour
                                     objects.Add(new BoostController.HelpObject(checkCardView, checkCardView.transform.position, basePlaceController.GetPosNumber(i), false));
                                 }
                             }
-                            else if (checkApplyCard.number + 1 < CardModel.ECardNumer.K)
+                            else if (checkApplyCard.number + 1 < CardModel.ECardNumer.number_K)
                             {
                                 Stack<CardModel> stackRollNumberCards = new Stack<CardModel>();
                                 stackRollNumberCards.Push(checkApplyPlaceModel.GetCard());
@@ -389,7 +389,7 @@ public class GameCentralController : MonoBehaviour
                                     var tempCard = checkApplyPlaceModel.GetCard();
                                     stackRollNumberCards.Push(tempCard);
 
-                                    if (tempCard.number < CardModel.ECardNumer.K && tempCard.isOpen)
+                                    if (tempCard.number < CardModel.ECardNumer.number_K && tempCard.isOpen)
                                     {
                                         lastCard = tempCard;
                                         countChecked++;
