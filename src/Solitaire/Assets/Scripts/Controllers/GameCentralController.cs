@@ -187,7 +187,7 @@ public class GameCentralController : MonoBehaviour
             int coins = counStars * 10;
             PlayerPrefs.SetInt("coins", PlayerPrefs.GetInt("coins") + coins);
             UIMoney.instance.UpdateMoney();
-            winUI.GetComponent<UIWin>().UpdateView(counStars, timer.GetTimeFormat(), levelInfo.bestTime, moves.ToString(), points.ToString(), PlayerPrefs.GetInt("BaseWorld_RecordPrototype_" + MapController.numberLevel).ToString(), coins.ToString());
+            winUI.GetComponent<UIWin>().UpdateView(counStars, timer.GetTimeFormat(), levelInfo.bestTime, moves.ToString(), points.ToString(), levelInfo.bestScore.ToString(), coins.ToString());
 
             if (test)
             {
@@ -573,7 +573,7 @@ public class GameCentralController : MonoBehaviour
 
 	public void SaveCardLayout(int numberLevel)
 	{
-		var UD = Application.dataPath + "/Resources/Levels/Level_" + numberLevel + ".txt";
+		var UD = Application.dataPath + "/Resources/Levels/BaseWorld/Level_" + numberLevel + ".txt";
 		Debug.Log(UD);
 		StreamWriter writer = File.CreateText(UD);
 		StringBuilder json = new StringBuilder("{\n");
