@@ -31,10 +31,8 @@ namespace DG.Tweening
 {
     public enum Ease
     {
-        Linear,
         InOutExpo,
-        InOutBack,
-        OutBack
+        InOutBack
     }
 
     public static class DOTween

@@ -219,9 +219,6 @@ namespace StandIn
                     case AsyncOperation operation:
                         co.wait = () => operation.isDone;
                         return;
-                    case Coroutine other:
-                        co.wait = () => other.done;
-                        return;
                 }
                 return;
             }

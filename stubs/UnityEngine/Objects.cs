@@ -29,8 +29,6 @@ namespace UnityEngine
 
         public static bool operator !=(Object a, Object b) => !(a == b);
 
-        public static implicit operator bool(Object o) => o != null;
-
         public override bool Equals(object other) => ReferenceEquals(this, other);
 
         public override int GetHashCode() => base.GetHashCode();
@@ -108,7 +106,7 @@ namespace UnityEngine
                 foreach (var item in list) newList.Add(CloneValue(item, map));
                 return newList;
             }
-            if (!type.IsSerializable) return value;
+            if (!type.IsDefined(typeof(SerializableAttribute), false)) return value;
             object clone = System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type);
             CopyFields(value, clone, map);
             return clone;

@@ -40,11 +40,7 @@ namespace UnityEngine
 
     public enum KeyCode
     {
-        None,
-        Backspace,
-        Return,
-        Escape,
-        Space
+        Escape
     }
 
     public enum TouchPhase
@@ -52,8 +48,7 @@ namespace UnityEngine
         Began,
         Moved,
         Stationary,
-        Ended,
-        Canceled
+        Ended
     }
 
     public struct Touch

@@ -62,14 +62,6 @@ public class CardObjectView : MonoBehaviour
     }
     #endregion
 
-    private void Awake()
-    {
-        if (spriteRenderer == null)
-        {
-            spriteRenderer = GetComponent<SpriteRenderer>();
-        }
-    }
-
     private void Update()
     {
         if (isWin) return;
