@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Reflection;
 using RalsaVel.Solitaire.Controllers;
@@ -12,22 +11,13 @@ public class BoostTests
 {
     static readonly int[] First = { 6, 8, 10, 4 };
 
-    /// <summary>Sets Application.dataPath to a new folder whose Level_1 deals these (suit, number) cards.</summary>
-    static void Level(IEnumerable<(int, int)> cards)
-    {
-        string dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString()), levels = dir + "/Resources/Levels/BaseWorld";
-        Directory.CreateDirectory(levels);
-        File.WriteAllText(levels + "/Level_1.txt", "{\"allCards\":[" + string.Join(",", cards.Select(c => $"{{\"cardType\":{c.Item1},\"cardNumber\":{c.Item2}}}")) + "]}");
-        Application.dataPath = dir;
-    }
-
     /// <summary>The deal that wins: aces on top of the piles, then the deck turned in suit order.</summary>
-    static void WinLevel()
+    static void WinLevel(Game game)
     {
         var cards = new List<(int, int)>();
         foreach (int s in new[] { 3, 2, 1, 0 }) for (int n = 12; n >= First[s]; n--) cards.Add((s, n));
         for (int j = 0; j < 7; j++) for (int i = 6; i >= j; i--) cards.Add((i % 4, Math.Max(0, i - 3) + i - j));
-        Level(cards);
+        game.Level(cards);
     }
 
     static IEnumerable<string> WinMoves()
@@ -37,7 +27,7 @@ public class BoostTests
     }
 
     /// <summary>Cards in order: the piles' tops are black, no ace: no move; the deck turns ♦J first.</summary>
-    static void NoMovesLevel() => Level(Enumerable.Range(0, 52).Select(c => (c / 13, c % 13)));
+    static void NoMovesLevel(Game game) => game.Level(Enumerable.Range(0, 52).Select(c => (c / 13, c % 13)));
 
     static T Field<T>(object o, string name) => (T)o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
 
@@ -51,7 +41,7 @@ public class BoostTests
     public void HintShowsAMoveOrNoMoves()
     {
         using var game = new Game();
-        NoMovesLevel();
+        NoMovesLevel(game);
         game.StartLevel(1);
         Assert.Contains("BlockView image \"No moves\"", game.Do("press HelpButton", "show"));
         Assert.DoesNotContain("BlockView", game.Do("wait 1", "show"));
@@ -71,7 +61,7 @@ public class BoostTests
     public void ShuffleKeepsCountsAndOpenCards()
     {
         using var game = new Game();
-        NoMovesLevel();
+        NoMovesLevel(game);
         game.StartLevel(1);
         game.Do("tap 90 1560", "tap 90 1560", "tap 90 1560", "drag 240 1560 690 1050");
         var before = Layout();
@@ -93,7 +83,7 @@ public class BoostTests
     public void WinningALevel()
     {
         using var game = new Game();
-        WinLevel();
+        WinLevel(game);
         game.StartLevel(1);
         foreach (var move in WinMoves()) game.Do(move);
         var flying = game.Do("wait 3", "show");
@@ -158,7 +148,7 @@ public class BoostTests
         using var game = new Game();
         game.StartLevel(1);
         var dealt = Layout();
-        Level(new (int, int)[0]);
+        game.Level(new (int, int)[0]);
         Central.SaveCardLayout(1);
         Central.ReloadLevel();
         game.Do("wait 1");
@@ -174,7 +164,7 @@ public class BoostTests
     public void HelpPointFindsMovesOrNone()
     {
         using var game = new Game();
-        NoMovesLevel();
+        NoMovesLevel(game);
         game.StartLevel(1);
         var obj = new BoostController.HelpObject();
         var found = new List<BoostController.HelpObject>();
@@ -184,7 +174,7 @@ public class BoostTests
         Assert.True(obj.isDesk && obj.startMove == new Vector2(-3, 6) && obj.toMove == new Vector2(3, 0.1f));
 
         game.Do("press PauseButton", "press ExitButton");
-        WinLevel();
+        WinLevel(game);
         game.StartLevel(1);
         var before = Layout();
         found.Clear();

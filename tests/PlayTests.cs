@@ -34,13 +34,8 @@ public class PlayTests
     static Game Start()
     {
         var game = new Game();
-        var dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
-        Directory.CreateDirectory(dir + "/Resources/Levels/BaseWorld");
-        var cards = Enumerable.Range(0, 52).Select(i => $"{{\"cardType\":{"HDCS".IndexOf(Deal[2 * i])},\"cardNumber\":{"A23456789TJQK".IndexOf(Deal[2 * i + 1])}}}");
-        File.WriteAllText(dir + "/Resources/Levels/BaseWorld/Level_1.txt", "{\"allCards\" : [\n" + string.Join(",\n", cards) + "\n]\n}");
-        Application.dataPath = dir;
+        game.Level(Enumerable.Range(0, 52).Select(i => ("HDCS".IndexOf(Deal[2 * i]), "A23456789TJQK".IndexOf(Deal[2 * i + 1]))));
         game.StartLevel(1);
-        Directory.Delete(dir, true);
         return game;
     }
 
