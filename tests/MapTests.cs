@@ -9,11 +9,11 @@ using Xunit;
 /// <summary>Jobs 1–4, 13 (map, level popup), 14 and 15 (map music): the map, lives, the level popup, a level's start, rate-us.</summary>
 public class MapTests
 {
-    /// <summary>A played game's save: first start done, levels 1…maxOpen open, the life clock minutesAgo back.</summary>
-    private static string Save(int maxOpen = 1, int? lives = null, double minutesAgo = 0, string more = "") =>
+    /// <summary>A played game's save: first start done, levels 1…maxOpen open, the life clock minutesAgo back, or none.</summary>
+    private static string Save(int maxOpen = 1, int? lives = null, double? minutesAgo = 0, string more = "") =>
         "{\"isFirstStart_1.0\": 1, \"BaseWorld_MaxOpenLevel\": " + maxOpen + ", \"BaseWorld_LastOpenLevel\": " + maxOpen +
         (lives is int n ? ", \"countLifes\": " + n : "") +
-        ", \"timeLifeLast\": \"" + DateTime.Now.AddMinutes(-minutesAgo).Ticks + "\"" + more + "}";
+        (minutesAgo is double m ? ", \"timeLifeLast\": \"" + DateTime.Now.AddMinutes(-m).Ticks + "\"" : "") + more + "}";
 
     private static int Hearts(string screen) => Regex.Matches(screen, @"Heart\d image life_full").Count;
 
@@ -61,7 +61,9 @@ public class MapTests
     [InlineData(3, 45, 5, null)]     // two periods: full, no countdown
     [InlineData(1, 200, 5, null)]    // ten periods: capped at 5
     [InlineData(4, 5, 4, "14:5")]    // no whole period yet: the countdown goes on
-    public void LivesComeBackOneEveryTwentyMinutes(int lives, double minutesAgo, int hearts, string countdown)
+    [InlineData(null, null, 5, null)] // no life clock saved yet: full, and no crash
+    [InlineData(3, -60, 0, null)]    // the clock set back past the last life taken: none left
+    public void LivesComeBackOneEveryTwentyMinutes(int? lives, int? minutesAgo, int hearts, string countdown)
     {
         using var game = new Game(Save(lives: lives, minutesAgo: minutesAgo));
         if (countdown != null) Thread.Sleep(1100); // the countdown runs on the clock, from a second after the last life taken or back
@@ -71,6 +73,18 @@ public class MapTests
         Assert.Equal(hearts, PlayerPrefs.GetInt("countLifes"));
         if (countdown == null) Assert.DoesNotContain("LifeTimer", screen);
         else Assert.Matches("LifeTimer \"" + countdown + @"\d""", screen);
+    }
+
+    [Fact]
+    public void ALifeTakenShowsAtOnceAndStartsTheClock()
+    {
+        using var game = new Game(Save());
+        LifeController.instance.TakeLife();
+        Thread.Sleep(1100);
+        string screen = game.Do("wait 1") + game.Show();
+
+        Assert.Equal(4, Hearts(screen));
+        Assert.Matches("LifeTimer \"19:5\\d\"", screen);
     }
 
     [Fact]

@@ -57,6 +57,7 @@ public class LifeController : MonoBehaviour
                 PlayerPrefs.SetString("timeLifeLast", DateTime.Now.Ticks.ToString());
             }
             count--;
+            countLifes = count;
             PlayerPrefs.SetInt("countLifes", count);
             if (LifeView.instance != null)
             {
@@ -107,7 +108,7 @@ public class LifeController : MonoBehaviour
     /// </summary>
     public void AddLifes()
     {
-        long temp = Convert.ToInt64(PlayerPrefs.GetString("timeLifeLast"));
+        long temp = Convert.ToInt64(PlayerPrefs.GetString("timeLifeLast", "0"));
         long newTime = DateTime.Now.Ticks;
         long deltatime = newTime - temp;
 
@@ -129,6 +130,7 @@ public class LifeController : MonoBehaviour
         }
         else
         {
+            countLifes = 0;
             PlayerPrefs.SetInt("countLifes", 0);
             PlayerPrefs.SetString("timeLifeLast", DateTime.Now.Ticks.ToString());
         }
