@@ -149,8 +149,8 @@ public class GameCentralController : MonoBehaviour
 
     private void IsWin(bool test)
     {
-        int test2 = placeAController.CountCardsInPlaces();
-        if (test2 == countCards || test)
+        int countCardsInPlaces = placeAController.CountCardsInPlaces();
+        if (countCardsInPlaces == countCards || test)
         {
 			AdSDK.SendEvent("game.win");
             PlayerPrefs.SetInt("countWinGames", PlayerPrefs.GetInt("countWinGames") + 1);
@@ -158,12 +158,12 @@ public class GameCentralController : MonoBehaviour
             timer.Pause();
 
             // Расчитываем количество звездочек
-            int counStars = 1;
+            int countStars = 1;
             long gameTime = timer.GetTime();
-            counStars += gameTime < 300 ? 1 : 0;
-            counStars += gameTime < 150 ? 1 : 0;
+            countStars += gameTime < 300 ? 1 : 0;
+            countStars += gameTime < 150 ? 1 : 0;
             var levelInfo = InfoLevels.GetLevelInfo(MapController.numberLevel);
-            levelInfo.countStars = levelInfo.countStars < counStars ? counStars : levelInfo.countStars;
+            levelInfo.countStars = levelInfo.countStars < countStars ? countStars : levelInfo.countStars;
             levelInfo.bestScore = levelInfo.bestScore < points ? points : levelInfo.bestScore;
 
             // Время
@@ -184,10 +184,10 @@ public class GameCentralController : MonoBehaviour
             PlayerPrefs.SetInt("BaseWorld_MaxOpenLevel", Math.Max(MapController.numberLevel + 1, PlayerPrefs.GetInt("BaseWorld_MaxOpenLevel")));
 
             // Монетки
-            int coins = counStars * 10;
+            int coins = countStars * 10;
             PlayerPrefs.SetInt("coins", PlayerPrefs.GetInt("coins") + coins);
             UIMoney.instance.UpdateMoney();
-            winUI.GetComponent<UIWin>().UpdateView(counStars, timer.GetTimeFormat(), levelInfo.bestTime, moves.ToString(), points.ToString(), levelInfo.bestScore.ToString(), coins.ToString());
+            winUI.GetComponent<UIWin>().UpdateView(countStars, timer.GetTimeFormat(), levelInfo.bestTime, moves.ToString(), points.ToString(), levelInfo.bestScore.ToString(), coins.ToString());
 
             if (test)
             {
@@ -204,7 +204,7 @@ public class GameCentralController : MonoBehaviour
     {
         for (int z = 0; z < 13; z++)
         {
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < placeAController.countPlaces; i++)
             {
                 var child = placeAController.GetTransformChild(i);
                 child.GetComponent<CardObjectView>().isWin = true;
@@ -441,8 +441,7 @@ public class GameCentralController : MonoBehaviour
 
         if (objects.Count > 0)
         {
-            var unit = objects[UnityEngine.Random.Range(0, objects.Count)];
-            obj = unit;
+            obj = objects[UnityEngine.Random.Range(0, objects.Count)];
             result = true;
         }
 
@@ -573,9 +572,9 @@ public class GameCentralController : MonoBehaviour
 
 	public void SaveCardLayout(int numberLevel)
 	{
-		var UD = Application.dataPath + "/Resources/Levels/BaseWorld/Level_" + numberLevel + ".txt";
-		Debug.Log(UD);
-		StreamWriter writer = File.CreateText(UD);
+		var path = Application.dataPath + "/Resources/Levels/BaseWorld/Level_" + numberLevel + ".txt";
+		Debug.Log(path);
+		StreamWriter writer = File.CreateText(path);
 		StringBuilder json = new StringBuilder("{\n");
 		json.Append("\"allCards\" : [\n");
 		int count = 0;
