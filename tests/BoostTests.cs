@@ -32,7 +32,7 @@ public class BoostTests
     static T Field<T>(object o, string name) => (T)o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
 
     /// <summary>Deck, Other and the piles, top first; open cards marked "+".</summary>
-    static string[] Layout() => new[] { DeckController.instance.GetDeskModel(), DeckController.instance.GetModelOther() }.Concat(BasePlaceController.instance.GetModels())
+    static string[] Layout() => new[] { DeckController.instance.GetDeckModel(), DeckController.instance.GetModelOther() }.Concat(BasePlaceController.instance.GetModels())
         .Select(m => string.Join(" ", Field<Stack<CardModel>>(m, "cards").Select(c => $"{c.type}{c.number}{(c.isOpen ? "+" : "")}"))).ToArray();
 
     static GameCentralController Central => GameCentralController.instance;
@@ -171,7 +171,7 @@ public class BoostTests
         Assert.False(Central.HelpPoint(ref obj, ref found));
         game.Do("tap 90 1560");
         Assert.True(Central.HelpPoint(ref obj, ref found));
-        Assert.True(obj.isDesk && obj.startMove == new Vector2(-3, 6) && obj.toMove == new Vector2(3, 0.1f));
+        Assert.True(obj.isDeck && obj.startMove == new Vector2(-3, 6) && obj.toMove == new Vector2(3, 0.1f));
 
         game.Do("press PauseButton", "press ExitButton");
         WinLevel(game);

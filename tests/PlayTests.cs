@@ -64,7 +64,7 @@ public class PlayTests
                 Assert.Equal(Name(cards[n]), Name(BasePlaceController.instance.GetCardViewAtPos(i, j + 1).GetCardModel()));
             }
         Assert.Equal(Enumerable.Range(1, 7), BasePlaceController.instance.GetModels().Select(m => m.GetCount()));
-        Assert.Equal(24, DeckController.instance.GetDeskModel().GetCount());
+        Assert.Equal(24, DeckController.instance.GetDeckModel().GetCount());
         Assert.Contains("Shirt (90, 1560) cover_01", show);
         Assert.DoesNotContain("Other (", show);
         Assert.Contains("Moves \"0\"", show);

@@ -81,14 +81,14 @@ public class BoostController : MonoBehaviour
             public CardObjectView view;
             public Vector2 startMove;
             public Vector2 toMove;
-            public bool isDesk;
+            public bool isDeck;
 
-            public HelpObject(CardObjectView view, Vector2 startMove, Vector2 toMove, bool isDesk)
+            public HelpObject(CardObjectView view, Vector2 startMove, Vector2 toMove, bool isDeck)
             {
                 this.view = view;
                 this.startMove = startMove;
                 this.toMove = toMove;
-                this.isDesk = isDesk;
+                this.isDeck = isDeck;
             }
     }
 
@@ -96,7 +96,7 @@ public class BoostController : MonoBehaviour
     {
         
        
-    if (obj.isDesk)
+    if (obj.isDeck)
         {
             GameObject pref = ResourcesController.instance.GetCardPrototype();
             CardModel card = GCController.GetDeckOtherCard();

@@ -44,7 +44,7 @@ public class DeckController : MonoBehaviour, IContollers
     // Start is called before the first frame update
     void Start()
     {
-        view.GetShirtListener().OnMouseDownEvent += OnMouseDownDecs;
+        view.GetShirtListener().OnMouseDownEvent += OnMouseDownDeck;
         view.GetOtherListener().OnMouseDownEvent += OnMouseDownOther;
         view.GetOtherListener().OnMouseUpEvent += OnMouseUpOther;
         ResourcesController.instance.OnCompleteLoading += CompleteLoading;
@@ -61,7 +61,7 @@ public class DeckController : MonoBehaviour, IContollers
        
     }
 
-    private void OnMouseDownDecs(ClickListener obj)
+    private void OnMouseDownDeck(ClickListener obj)
     {
         if (!_isInput) return;
         if (model.countDeckModel > 0)
@@ -158,9 +158,9 @@ public class DeckController : MonoBehaviour, IContollers
         view.UpdateView();
     }
 
-    public PlaceModel<CardModel> GetDeskModel()
+    public PlaceModel<CardModel> GetDeckModel()
     {
-        return model.GetDeskModel();
+        return model.GetDeckModel();
     }
 
     public void BackToDeck()

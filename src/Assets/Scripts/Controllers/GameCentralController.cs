@@ -450,7 +450,7 @@ public class GameCentralController : MonoBehaviour
 
     public void ShuffleAction()
     {
-        var deckModel = deckController.GetDeskModel();
+        var deckModel = deckController.GetDeckModel();
         var otherModel = deckController.GetModelOther();
 
         int countDeck = deckModel.GetCount();

@@ -73,7 +73,7 @@ public class DeckModel
         return otherModel;
     }
 
-    public PlaceModel<CardModel> GetDeskModel()
+    public PlaceModel<CardModel> GetDeckModel()
     {
         return deckModel;
     }
