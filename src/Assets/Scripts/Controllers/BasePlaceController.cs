@@ -65,7 +65,7 @@ public class BasePlaceController : MonoBehaviour,  IContollers
         }
 
         places = view.CreateView(modelsPlaces);
-        int i1 = 0;
+        int index = 0;
         placesCardView = new CardObjectView.PlaceCard[places.Length];
         foreach (var place in places)
         {
@@ -74,14 +74,14 @@ public class BasePlaceController : MonoBehaviour,  IContollers
             clickListener.OnMouseUpEvent += OnMouseUpPlace;
             clickListener.OnTriggerEnterEvent += EnterInPlace;
             clickListener.OnTriggerExitEvent += ExitInPlace;
-            placesCardView[i1] = new CardObjectView.PlaceCard(this, place);
-            i1++;
+            placesCardView[index] = new CardObjectView.PlaceCard(this, place);
+            index++;
         }
     }
 
     private void OnMouseDownPlace(ClickListener obj)
     {
-        Vector2 mousePos = (Vector2) Camera.main.ScreenToWorldPoint(Input.mousePosition);
+        Vector2 mousePos = Camera.main.ScreenToWorldPoint(Input.mousePosition);
         BoxCollider2D boxCollider = obj.GetComponent<BoxCollider2D>();
         double height = (obj.transform.parent.transform.position.y+boxCollider.bounds.size.y/2+boxCollider.offset.y);
         int index = GetNumberObjectPlace(obj.gameObject);
@@ -154,8 +154,8 @@ public class BasePlaceController : MonoBehaviour,  IContollers
                 tr = tr.GetChild(0);
             }
             view.transform.parent = tr;
-            int cMo = modelsPlaces[numberToPlace].GetCount()-1;
-            view.MoveToPosition(new Vector2(0,cMo>0?-offset:0));
+            int countBelow = modelsPlaces[numberToPlace].GetCount()-1;
+            view.MoveToPosition(new Vector2(0,countBelow>0?-offset:0));
             Transform trChild = view.transform;
             while (trChild.childCount > 0)
             {
@@ -179,9 +179,9 @@ public class BasePlaceController : MonoBehaviour,  IContollers
         {
             CardModel forPlace = modelsPlaces[place].GetCard();
             modelsPlaces[place].AddCard(forPlace);
-            int npv = (int) viewModel.number, ntv = (int) viewModel.type;
-            int npp = (int) forPlace.number, ntp = (int) forPlace.type;
-            return npv == npp -1 && ((ntv < 2 && ntp > 1) || (ntv > 1 && ntp < 2));
+            int numberCard = (int) viewModel.number, typeCard = (int) viewModel.type;
+            int numberTop = (int) forPlace.number, typeTop = (int) forPlace.type;
+            return numberCard == numberTop -1 && ((typeCard < 2 && typeTop > 1) || (typeCard > 1 && typeTop < 2));
         }
         else
         {
@@ -202,19 +202,17 @@ public class BasePlaceController : MonoBehaviour,  IContollers
 
     public bool isApply(CardModel model, int placeNumber)
     {
-        CardModel viewModel = model;
-        int place = placeNumber;
-        if (modelsPlaces[place].GetCount() > 0)
+        if (modelsPlaces[placeNumber].GetCount() > 0)
         {
-            CardModel forPlace = modelsPlaces[place].GetCard();
-            modelsPlaces[place].AddCard(forPlace);
-            int npv = (int) viewModel.number, ntv = (int) viewModel.type;
-            int npp = (int) forPlace.number, ntp = (int) forPlace.type;
-            return npv == npp -1 && (ntv>1 ^ ntp>1);
+            CardModel forPlace = modelsPlaces[placeNumber].GetCard();
+            modelsPlaces[placeNumber].AddCard(forPlace);
+            int numberCard = (int) model.number, typeCard = (int) model.type;
+            int numberTop = (int) forPlace.number, typeTop = (int) forPlace.type;
+            return numberCard == numberTop -1 && (typeCard>1 ^ typeTop>1);
         }
         else
         {
-            return viewModel.number == CardModel.ECardNumer.number_K;
+            return model.number == CardModel.ECardNumer.number_K;
         }
     }
 
@@ -240,7 +238,7 @@ public class BasePlaceController : MonoBehaviour,  IContollers
                         CardModel model = cards[indexCard];
                         GameObject objectPrototype = ResourcesController.instance.GetCardPrototype();
                         CardObjectView cardView = objectPrototype.GetComponent<CardObjectView>();
-                        cardView.SetObject(model,Vector2.zero,i==j?true:false);
+                        cardView.SetObject(model,Vector2.zero,i==j);
                         cardView.SetSortingOrder("PlaceCard",modelsPlaces[i].GetCount());
                         Transform tr = places[i].transform;
                         while (tr.childCount > 0)
@@ -248,9 +246,9 @@ public class BasePlaceController : MonoBehaviour,  IContollers
                             tr = tr.GetChild(0);
                         }
                         cardView.transform.parent = tr;
-                        int cMo = modelsPlaces[i].GetCount();
-                        (cardView).MoveToPosition(new Vector2(0,cMo>0?-offset:0));
-                        (cardView).UpdatePosition();
+                        int countBelow = modelsPlaces[i].GetCount();
+                        cardView.MoveToPosition(new Vector2(0,countBelow>0?-offset:0));
+                        cardView.UpdatePosition();
                         modelsPlaces[i].AddCard(model);
                         indexCard += 1;
                     }
@@ -301,13 +299,13 @@ public class BasePlaceController : MonoBehaviour,  IContollers
     public Vector2 GetPosNumber(int numberPlace)
     {
         
-        Transform trCha = places[numberPlace].transform;
-        while (trCha.childCount > 0)
+        Transform trChild = places[numberPlace].transform;
+        while (trChild.childCount > 0)
         {
-            trCha = trCha.GetChild(0);
+            trChild = trChild.GetChild(0);
         }
 
-        Vector2 pos = trCha.position;
+        Vector2 pos = trChild.position;
         
         pos.y -= modelsPlaces[numberPlace].GetCount() > 0 ? offset : 0;
             return pos;
@@ -315,13 +313,13 @@ public class BasePlaceController : MonoBehaviour,  IContollers
 
     public CardObjectView GetCardViewAtPos(int numberPlace, int pos)
     {
-        Transform trCha = places[numberPlace].transform;
+        Transform trChild = places[numberPlace].transform;
         for (int i = 0; i < pos; i++)
         {
-            trCha = trCha.GetChild(0);
+            trChild = trChild.GetChild(0);
         }
 
-        return trCha.GetComponent<CardObjectView>();
+        return trChild.GetComponent<CardObjectView>();
     }
 
     public void BackCloseCard(int numberPlace)
@@ -348,8 +346,8 @@ public class BasePlaceController : MonoBehaviour,  IContollers
                         tr = tr.GetChild(0);
                     }
                     view.transform.parent = tr;
-                    int cMo = modelsPlaces[numberPlace].GetCount()-1;
-                    view.MoveToPosition(new Vector2(0,cMo>0?-offset:0));
+                    int countBelow = modelsPlaces[numberPlace].GetCount()-1;
+                    view.MoveToPosition(new Vector2(0,countBelow>0?-offset:0));
                     Transform trChild = view.transform;
                     while (trChild.childCount > 0)
                     {
@@ -367,7 +365,6 @@ public class BasePlaceController : MonoBehaviour,  IContollers
         CardObjectView cardView = GetCardViewAtPos(numberFromPlace, numberCard);
         Debug.Log(cardView.cardModel.type+" "+cardView.cardModel.number);
         numberCard--;
-        GameObject objectPrototype = cardView.gameObject;
         if (numberCard >= 0)
         {
             while (modelsPlaces[numberFromPlace].GetCount()!=numberCard)
@@ -389,8 +386,8 @@ public class BasePlaceController : MonoBehaviour,  IContollers
             tr = tr.GetChild(0);
         }
         cardView.transform.parent = tr;
-        int cMo = modelsPlaces[numberToPlace].GetCount()-1;
-        cardView.MoveToPosition(new Vector2(0,cMo>0?-offset:0));
+        int countBelow = modelsPlaces[numberToPlace].GetCount()-1;
+        cardView.MoveToPosition(new Vector2(0,countBelow>0?-offset:0));
         Transform trChild = cardView.transform;
         while (trChild.childCount > 0)
         {
@@ -406,7 +403,6 @@ public class BasePlaceController : MonoBehaviour,  IContollers
 
     public void BackMoveA(int numberPlace, int numberPlaceA)
     {
-        int countModel = modelsPlaces[numberPlace].GetCount();
         Transform tr = places[numberPlace].transform;
         while (tr.childCount > 0)
         {
@@ -421,7 +417,6 @@ public class BasePlaceController : MonoBehaviour,  IContollers
 
     public void BackMoveToOther(int numberPlace)
     {
-        int countModel = modelsPlaces[numberPlace].GetCount();
         Transform tr = places[numberPlace].transform;
         while (tr.childCount > 0)
         {
@@ -431,7 +426,6 @@ public class BasePlaceController : MonoBehaviour,  IContollers
         CardModel model = modelsPlaces[numberPlace].GetCard();
        
         DeckController.instance.AddOtherCard(model); 
-        CardObjectView cardView = tr.GetComponent<CardObjectView>();
         ResourcesController.instance.AddCardPrototype(tr.gameObject);
         this.UpdateColliders();
         if(OnAddPoints!= null) OnAddPoints.Invoke(-InfoLevels.GetPoints(InfoLevels.ETypePoints.DeckToBase));
