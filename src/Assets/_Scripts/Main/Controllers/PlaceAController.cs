@@ -204,23 +204,21 @@ public class PlaceAController : MonoBehaviour, IContollers
 
     public bool isApply(CardModel model, int placeNumber)
     {
-        CardModel modelCheck = model;
         CardModel modelPlace;
-        int number = placeNumber;
-        if (modelsPlaces[number].GetCount() > 0)
+        if (modelsPlaces[placeNumber].GetCount() > 0)
         {
-            modelPlace = modelsPlaces[number].GetCard();
-            modelsPlaces[number].AddCard(modelPlace);
+            modelPlace = modelsPlaces[placeNumber].GetCard();
+            modelsPlaces[placeNumber].AddCard(modelPlace);
             
-            int number1 = (int)modelCheck.number;
-            int type1 = (int)modelCheck.type;
+            int number1 = (int)model.number;
+            int type1 = (int)model.type;
             int number0 = (int)modelPlace.number;
             int type0 = (int)modelPlace.type;
 
             return (number1 == number0 + 1 && type1 == type0);
         }
 
-        return modelCheck.number == CardModel.ECardNumer.number_A; ;
+        return model.number == CardModel.ECardNumer.number_A;
     }
 
     public BackMoveController.ETypeBackMove GetPlace()
@@ -246,9 +244,7 @@ public class PlaceAController : MonoBehaviour, IContollers
 
     public Vector2 GetPosNumber(int numberPlace)
     {
-        Transform tr = places[numberPlace].transform;
-        Vector2 pos = tr.position;
-        return pos;
+        return places[numberPlace].transform.position;
     }
 
     public CardObjectView GetCardViewAtPos(int numberPlace, int pos)
