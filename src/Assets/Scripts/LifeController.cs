@@ -73,24 +73,24 @@ public class LifeController : MonoBehaviour
     {
         if (countLifes < maxCountLifes)
         {
-            long temp = Convert.ToInt64(PlayerPrefs.GetString("timeLifeLast"));
+            long timeLast = Convert.ToInt64(PlayerPrefs.GetString("timeLifeLast"));
             long newTime = DateTime.Now.Ticks;
 
-            long deltatime = newTime - temp;
-            int minutes = (int)TimeSpan.FromTicks(deltatime).TotalSeconds;
+            long deltatime = newTime - timeLast;
+            int seconds = (int)TimeSpan.FromTicks(deltatime).TotalSeconds;
 
 
-            if (minutes > 0)
+            if (seconds > 0)
             {
-                int posMin = timeMinute - 1 - (minutes / 60);
-                int posSec = 59 - (minutes % 60);
-                string result = (posMin < 10 ? "0" + posMin.ToString() : posMin.ToString()) + ":" + (posSec < 10 ? "0" + posSec.ToString() : posSec.ToString());
+                int leftMin = timeMinute - 1 - (seconds / 60);
+                int leftSec = 59 - (seconds % 60);
+                string result = (leftMin < 10 ? "0" + leftMin.ToString() : leftMin.ToString()) + ":" + (leftSec < 10 ? "0" + leftSec.ToString() : leftSec.ToString());
                 if (LifeView.instance != null)
                 {
                     LifeView.instance.UpdateTextLifes(result);
                 }
 
-                if (minutes >= timeMinute * 60 - 1)
+                if (seconds >= timeMinute * 60 - 1)
                 {
                     AddLifes();
                 }
@@ -108,18 +108,18 @@ public class LifeController : MonoBehaviour
     /// </summary>
     public void AddLifes()
     {
-        long temp = Convert.ToInt64(PlayerPrefs.GetString("timeLifeLast", "0"));
+        long timeLast = Convert.ToInt64(PlayerPrefs.GetString("timeLifeLast", "0"));
         long newTime = DateTime.Now.Ticks;
-        long deltatime = newTime - temp;
+        long deltatime = newTime - timeLast;
 
         if(deltatime > 0)
         {
-            Debug.Log((int)TimeSpan.FromTicks(newTime - temp).TotalSeconds);
-            int minutes = (int)(TimeSpan.FromTicks(newTime - temp).TotalSeconds + 1) / (timeMinute * 60);
-            if (minutes > 0)
+            Debug.Log((int)TimeSpan.FromTicks(newTime - timeLast).TotalSeconds);
+            int periods = (int)(TimeSpan.FromTicks(newTime - timeLast).TotalSeconds + 1) / (timeMinute * 60);
+            if (periods > 0)
             {
-                int n = minutes > maxCountLifes - countLifes ? maxCountLifes - countLifes : minutes;
-                countLifes = countLifes + n;
+                int countAdd = periods > maxCountLifes - countLifes ? maxCountLifes - countLifes : periods;
+                countLifes = countLifes + countAdd;
                 PlayerPrefs.SetInt("countLifes", countLifes);
                 PlayerPrefs.SetString("timeLifeLast", DateTime.Now.Ticks.ToString());
                 if(LifeView.instance != null)
