@@ -85,8 +85,7 @@ public static class InfoLevels
 	public static LevelInfo GetLevelInfo(int numberLevel)
 	{
 		string json = PlayerPrefs.GetString("BaseWorld_" + numberLevel, "{\"countStars\" : 0, \"isOpen\" : false, \"bestScore\" : 0, \"bestTime\" : -1}");
-		LevelInfo obj = JsonUtility.FromJson<LevelInfo>(json);
-		return obj;
+		return JsonUtility.FromJson<LevelInfo>(json);
 	}
 
 	/// <summary>

@@ -32,7 +32,7 @@ public class LevelView : MonoBehaviour
         button.interactable = state;
         for(int i = 0; i < starsImage.Length; i++)
         {
-            starsImage[i].enabled = i < countStars ? true : false;
+            starsImage[i].enabled = i < countStars;
         }
     }
 

@@ -54,7 +54,7 @@ public class MapController : MonoBehaviour, IEscape
 	
 	void Start ()
     {
-        int LastOpenLevel = PlayerPrefs.GetInt("BaseWorld_LastOpenLevel");
+        int lastOpenLevel = PlayerPrefs.GetInt("BaseWorld_LastOpenLevel");
 
         SoundsController.instance.StopMusic(SoundsController.EMusicType.Game);
         SoundsController.instance.PlayMusic(SoundsController.EMusicType.Main);
@@ -66,14 +66,12 @@ public class MapController : MonoBehaviour, IEscape
             {
                 foreach (LevelView level in subMap.levelViews)
                 {
-                    if (numberLevel == LastOpenLevel)
+                    if (numberLevel == lastOpenLevel)
                     {
                         level.AnimationMarkerHeart();
                         StartCoroutine(ShowInTabControl(level.transform));
                     }
 
-                    string mapType = subMap.GetMapType().ToString();
-                    string levelNumber = numberLevel.ToString();
                     InfoLevels.LevelInfo info = InfoLevels.GetLevelInfo(numberLevel);
 
                     level.SwitchStateOpen(numberLevel <= PlayerPrefs.GetInt("BaseWorld_MaxOpenLevel"),

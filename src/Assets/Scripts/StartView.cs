@@ -16,8 +16,6 @@ public class StartView : MonoBehaviour, IEscape
     [SerializeField]
     private Text bestTimeText = null;
 
-    private IEscape _escapeImplementation;
-
     void Start ()
     {
 		
@@ -49,7 +47,7 @@ public class StartView : MonoBehaviour, IEscape
 
         for (int i = 0; i < starsOpen.Length; i++)
         {
-            starsOpen[i].SetActive(i < countStars ? true : false);
+            starsOpen[i].SetActive(i < countStars);
         }
 
         bestScoreText.text = info.bestScore.ToString();

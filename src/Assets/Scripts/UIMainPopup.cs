@@ -20,8 +20,6 @@ public class UIMainPopup : MonoBehaviour, IEscape
     [SerializeField]
     private Button exitButton = null;
 
-    private IEscape _escapeImplementation;
-
 	void Start () {
 		
 	}

@@ -81,7 +81,6 @@ public class UIWin : MonoBehaviour
         float value = 0;
         value = count == 2 ? 0.5f : value;
         value = count == 3 ? 1f : value;
-        float time = count * 0.5f;
         while (sliderStars.value < value)
         {
             sliderStars.value += 0.015f;

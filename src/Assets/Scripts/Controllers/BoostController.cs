@@ -54,8 +54,7 @@ public class BoostController : MonoBehaviour
     {
         SoundsController.instance.PlaySound(SoundsController.ESoundType.BoosterHelp);
         blockClick.gameObject.SetActive(true);
-        HelpObject obj;
-        obj = new HelpObject();
+        HelpObject obj = new HelpObject();
         List<HelpObject> allHelpMoved = new List<HelpObject>();
         bool isHave = GCController.HelpPoint(ref obj, ref allHelpMoved);
         if (isHave)

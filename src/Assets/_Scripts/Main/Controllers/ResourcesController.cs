@@ -110,7 +110,7 @@ public class ResourcesController : MonoBehaviour
 
         for (int i = 0; i < 52; i++)
         {
-            GameObject copy = Instantiate(card) as GameObject;
+            GameObject copy = Instantiate(card);
             if (OnCreateCard != null) OnCreateCard(copy);
             AddCardPrototype(copy);
         }
