@@ -1,26 +1,26 @@
 using UnityEngine;
 public class FPSDisplayScript : MonoBehaviour
 {
-  float timeA;
+  float timeSecondStart;
   public int fps;
   public int lastFPS;
   public GUIStyle textStyle;
   void Start()
   {
-    timeA = Time.timeSinceLevelLoad;
+    timeSecondStart = Time.timeSinceLevelLoad;
     DontDestroyOnLoad(this);
   }
 
   void Update()
   {
-    if (Time.timeSinceLevelLoad - timeA <= 1)
+    if (Time.timeSinceLevelLoad - timeSecondStart <= 1)
     {
       fps++;
     }
     else
     {
       lastFPS = fps + 1;
-      timeA = Time.timeSinceLevelLoad;
+      timeSecondStart = Time.timeSinceLevelLoad;
       fps = 0;
     }
   }
